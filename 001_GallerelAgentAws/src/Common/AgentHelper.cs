@@ -210,4 +210,27 @@ public static class AgentHelper
     public static string FormatUtc(DateTime? value) => value.HasValue
         ? value.Value.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)
         : string.Empty;
+    /// <summary>
+    /// Formats a retention period given in seconds (an SQS attribute), e.g. "345600" as "4 days" and
+    /// "5400" as "1 hour 30 minutes". "-" when there is no valid value.
+    /// </summary>
+    public static string FormatRetentionPeriod(string? seconds)
+    {
+        if (!long.TryParse(seconds, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out var total) || total < 0)
+            return "-";
+
+        var span = TimeSpan.FromSeconds(total);
+        var parts = new List<string>();
+        void Add(int count, string unit)
+        {
+            if (count > 0)
+                parts.Add($"{count} {unit}{(count == 1 ? "" : "s")}");
+        }
+
+        Add(span.Days, "day");
+        Add(span.Hours, "hour");
+        Add(span.Minutes, "minute");
+        Add(span.Seconds, "second");
+        return parts.Count == 0 ? "0 seconds" : string.Join(' ', parts);
+    }
 }

@@ -254,7 +254,7 @@ namespace Gallerel.Agent.Aws.Controllers
         /// </summary>
         private static string UrlEncodedToString(string encodedString)
         {
-            return !string.IsNullOrEmpty(encodedString) ? Url.Decode(encodedString, false) : string.Empty;
+            return !string.IsNullOrEmpty(encodedString) ? Flurl.Url.Decode(encodedString, false) : string.Empty;
         }
 
         /// <summary>

@@ -14,6 +14,7 @@ using System.Text.RegularExpressions;
 
 using Gallerel.Agent.Aws.Common;
 using Gallerel.Agent.Aws.Settings;
+using CloudWatchAlarms = Gallerel.Agent.Aws.Settings.CloudWatchAlarms;
 
 namespace Gallerel.Agent.Aws.Services;
 

@@ -1104,6 +1104,14 @@ public class RemoteConfigJsonService : IRemoteConfigJsonService
     }
 
     /// <summary>
+    /// <see cref="SchemaCheckboxOverride"/> with support for the optional testId property.
+    /// </summary>
+    public class SchemaCheckboxOverrideWithTestId(string property, string label, string description, string? testId = null) : SchemaCheckboxOverride(property, label, description)
+    {
+        public string? testId { get; set; } = testId;
+    }
+
+    /// <summary>
     /// <see cref="SchemaInputAttrMsgs"/> with support for the optional testId property.
     /// </summary>
     public class SchemaInputAttrMsgsWithTestId : SchemaInputAttrMsgs

@@ -61,7 +61,7 @@ public class AwsActionViewModel
 
     /// <summary>Gets the parent details shown at the top of the action page.</summary>
     public List<AwsParentDetail> ParentDetails =>
-        new()
+        new List<AwsParentDetail>
         {
             new AwsParentDetail("Account", AccountDisplayName, "fab fa-fw fa-aws", "Display name of the AWS account in the agent configuration"),
             new AwsParentDetail("Account ID", AccountId, "far fa-fw fa-credit-card", "AWS account id"),

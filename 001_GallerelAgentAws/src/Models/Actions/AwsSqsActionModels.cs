@@ -9,6 +9,9 @@ public sealed class SqsDeadLetterQueueDetailsViewModel : AwsActionViewModel
 {
     public bool HasSourceQueues => SourceQueues.Count > 0;
     public bool HasRedriveTasks => RedriveTasks.Count > 0;
+    public bool HasRedrivePolicy { get; set; }
+    public string RetentionPeriod { get; set; } = string.Empty;
+    public string QueueUrl { get; set; } = string.Empty;
     public List<SqsSourceQueueRow> SourceQueues { get; set; } = [];
     public List<SqsRedriveTaskRow> RedriveTasks { get; set; } = [];
 }

@@ -6,6 +6,7 @@
  */
 using System.ComponentModel;
 
+using Amazon.SQS;
 using Amazon.SQS.Model;
 
 namespace Gallerel.Agent.Aws.Services.Actions;

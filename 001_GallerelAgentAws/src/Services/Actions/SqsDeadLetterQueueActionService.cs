@@ -79,7 +79,8 @@ public class SqsDeadLetterQueueActionService(
             var sqs = ClientFactory.GetSqsClient(context.Account, context.Region);
             // The source-queue lookup and the task listing below read viewModel.QueueUrl and
             // viewModel.Arn, so this call has to run before them.
-            var (_, attributes) = await ReadQueueAsync(viewModel, context, resourceName, cancellationToken);
+            var (queueUrl, attributes) = await ReadQueueAsync(viewModel, context, resourceName, cancellationToken);
+            viewModel.QueueUrl = queueUrl;
 
             // Only the presence of the key is checked here; the contents of the policy are not
             // parsed.
@@ -127,12 +128,12 @@ public class SqsDeadLetterQueueActionService(
                     var status = task.Status ?? string.Empty;
                     // StartedTimestamp holds epoch milliseconds, so 0 would format as 1970-01-01.
                     // A missing value leaves the cell empty.
-                    var started = task.StartedTimestamp is { } ms ? AgentHelper.FormatUtc(DateTimeOffset.FromUnixTimeMilliseconds(ms).UtcDateTime) : string.Empty;
+                    var started = task.StartedTimestamp is > 0 and var ms ? AgentHelper.FormatUtc(DateTimeOffset.FromUnixTimeMilliseconds(ms).UtcDateTime) : string.Empty;
                     // An empty DestinationArn is shown as "Source queues". Otherwise the text
                     // after the last ':' is shown, so an ARN ending in :retry shows "retry".
                     var destination = string.IsNullOrEmpty(task.DestinationArn) ? "Source queues" : AgentHelper.LastSegment(task.DestinationArn, ':');
-                    var moved = task.ApproximateNumberOfMessagesMoved?.ToString() ?? "-";
-                    var toMove = task.ApproximateNumberOfMessagesToMove?.ToString() ?? "-";
+                    var moved = task.ApproximateNumberOfMessagesMoved.ToString();
+                    var toMove = task.ApproximateNumberOfMessagesToMove.ToString();
 
                     return new SqsRedriveTaskRow(status, started, destination, moved, toMove, task.FailureReason ?? string.Empty);
                 }));

@@ -11,6 +11,7 @@ using System.Threading.Channels;
 using Gallerel.Agent.Aws.DataPipelines.Account.Monitoring.Models;
 using Gallerel.Agent.Aws.Services;
 using Gallerel.Agent.Aws.Settings;
+using Microsoft.Extensions.Options;
 using Gallerel.Libraries.Agent.Dtos.Monitoring;
 using Gallerel.Libraries.Agent.Models;
 

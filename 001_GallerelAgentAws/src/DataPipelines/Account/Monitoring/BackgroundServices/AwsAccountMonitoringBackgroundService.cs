@@ -5,6 +5,7 @@
 using System.Threading.Channels;
 using Gallerel.Agent.Aws.DataPipelines.Account.Monitoring;
 using Gallerel.Agent.Aws.Settings;
+using Microsoft.Extensions.Options;
 using Gallerel.Libraries.Agent.BackgroundServices;
 using Gallerel.Libraries.Agent.Dtos.Monitoring;
 
