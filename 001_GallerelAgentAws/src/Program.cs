@@ -38,6 +38,7 @@ using Gallerel.Libraries.SecretManagement.Configuration;
 using Gallerel.Libraries.SettingsProtection;
 using Serilog;
 using Serilog.Settings.Configuration;
+using Microsoft.Extensions.Primitives;
 
 var builder = WebApplication.CreateBuilder(new WebApplicationOptions
 {
@@ -50,9 +51,13 @@ builder.Configuration.AddProtectedJsonFile(settingsDocument.BaseDirectory, "Sett
 if (string.IsNullOrEmpty(builder.Configuration[WebHostDefaults.ServerUrlsKey]))
 	builder.WebHost.UseUrls("http://localhost:8000");
 
-builder.Services.AddSerilog((services, logger) => logger
-	.ReadFrom.Configuration(builder.Configuration, new ConfigurationReaderOptions { SectionName = "Serilog:LogLevel" })
-	.ReadFrom.Services(services));
+// Serilog follows the settings document: it is configured again whenever the document changes.
+var logger = new LoggerConfiguration().CreateBootstrapLogger();
+void ConfigureSerilog() => logger.Reload(configuration => configuration
+	.ReadFrom.Configuration(builder.Configuration, new ConfigurationReaderOptions { SectionName = "Serilog:LogLevel" }));
+ConfigureSerilog();
+ChangeToken.OnChange(((IConfiguration)builder.Configuration).GetReloadToken, ConfigureSerilog);
+builder.Services.AddSerilog(logger, dispose: true);
 
 builder.Services.AddProtectedSettings(builder.Configuration, settingsDocument);
 builder.Services.AddControllers()
