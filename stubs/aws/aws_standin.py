@@ -7,6 +7,8 @@ agent calls, done on moto's own stores:
 - CloudWatch DescribeAlarmHistory, EnableAlarmActions and DisableAlarmActions (awsJson 1.0): the
   alarm's creation and state changes, and its ActionsEnabled flag.
 - Account ListRegions (REST-JSON): the regions of the partition, enabled by default.
+- SNS GetTopicAttributes counts a topic's confirmed and pending subscriptions (moto keeps both at 0);
+  subscriptions that need no confirmation in AWS (SQS, Lambda, ...) count as confirmed.
 
 Usage: aws_standin.py PORT  (listens on 127.0.0.1). Docker is turned off for Lambda at start, so
 functions run in moto's simple backend.
@@ -21,9 +23,22 @@ from botocore.session import Session
 from moto.cloudwatch.models import cloudwatch_backends
 from moto.core import DEFAULT_ACCOUNT_ID
 from moto.moto_server.werkzeug_app import DomainDispatcherApplication, create_backend_app
+from moto.sns.models import Topic, sns_backends
 from moto.sqs.models import sqs_backends
 from werkzeug.serving import make_server
 from werkzeug.wrappers import Request, Response
+
+CONFIRMED_BY_SUBSCRIBING = ("http", "https", "email", "email-json")
+
+
+def count_subscriptions(topic, confirmed):
+    backend = sns_backends[topic.account_id][topic.arn.split(":")[3]]
+    return sum(1 for s in backend.subscriptions.values()
+               if s.topic.arn == topic.arn and (s.confirmed or s.protocol not in CONFIRMED_BY_SUBSCRIBING) == confirmed)
+
+
+Topic.subscriptions_confimed = property(lambda self: count_subscriptions(self, True), lambda self, value: None)
+Topic.subscriptions_pending = property(lambda self: count_subscriptions(self, False), lambda self, value: None)
 
 MOVE_TASKS = {}  # source queue ARN -> list of tasks, newest last
 
