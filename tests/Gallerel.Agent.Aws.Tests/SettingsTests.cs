@@ -1,0 +1,72 @@
+using System.Net;
+using Gallerel.Agent.Aws.Settings;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Options;
+
+namespace Gallerel.Agent.Aws.Tests;
+
+[Collection("aws")]
+public class SettingsTests
+{
+    [Fact]
+    public async Task FirstStart_UpgradesTheShippedDocumentOnceAndLogsToTheDiagnosticFile()
+    {
+        string firstText;
+        using (var agent = new AgentFactory())
+        {
+            using var client = agent.CreateClient();
+            firstText = File.ReadAllText(AgentFactory.SettingsPath);
+        }
+
+        var settings = AgentFactory.ReadSettings();
+        var logPath = Path.Combine(AgentFactory.ContentRoot, "DiagnosticsFiles", "diagnostic.log.json");
+        Assert.Equal("9.0.0", settings["Version"]!.GetValue<string>());
+        Assert.Equal(logPath, settings["Serilog"]!["LogLevel"]!["WriteTo"]![0]!["Args"]!["path"]!.GetValue<string>());
+        Assert.Contains("\"Level\":\"Information\",\"MessageTemplate\":\"Outbound proxy", File.ReadAllText(logPath));
+
+        using (var again = new AgentFactory(s => s.ReplaceWith(settings.DeepClone())))
+        {
+            using var client = again.CreateClient();
+        }
+
+        Assert.Equal(firstText, File.ReadAllText(AgentFactory.SettingsPath));
+    }
+
+    [Fact]
+    public async Task Save_StoresTheSecretProtectedWhileTheAgentKeepsUsingThePlainKey()
+    {
+        using var agent = Agent.WithAccount();
+        using var client = agent.CreateClient();
+        var monitor = agent.Services.GetRequiredService<IOptionsMonitor<AgentSettingsModel>>();
+        Assert.Equal("test", monitor.CurrentValue.Monitoring.Accounts[0].SecretAccessKey);
+
+        var (status, _) = await Agent.PostAsync(client, "savethresholds", "SQS Queue", "orders", new { thresholds = new { MessageCountWarning = "50" }, description = "busy", reset = "false" });
+
+        Assert.Equal(HttpStatusCode.OK, status);
+        var stored = Agent.Account(AgentFactory.ReadSettings())["SecretAccessKey"]!.GetValue<string>();
+        Assert.StartsWith("AES256-RSA-OAEP:", stored);
+        Assert.Equal("test", monitor.CurrentValue.Monitoring.Accounts[0].SecretAccessKey);
+        Assert.Equal(50, monitor.CurrentValue.Monitoring.Accounts[0].Sqs!.SpecificQueues.Single().MessageCountWarning);
+
+        await Agent.PostAsync(client, "savethresholds", "SQS Queue", "orders", new { thresholds = new { MessageCountWarning = "60" }, reset = "false" });
+        var storedAgain = Agent.Account(AgentFactory.ReadSettings())["SecretAccessKey"]!.GetValue<string>();
+        Assert.Equal(stored.Length, storedAgain.Length);
+        Assert.Single(storedAgain.Split("AES256-RSA-OAEP:", StringSplitOptions.RemoveEmptyEntries));
+        Assert.Equal("test", monitor.CurrentValue.Monitoring.Accounts[0].SecretAccessKey);
+        var view = await Agent.ViewAsync(client, "Details", "SQS Queue", "orders");
+        Assert.False(view.GetProperty("HasError").GetBoolean());
+    }
+}
+
+internal static class JsonObjectExtensions
+{
+    public static void ReplaceWith(this System.Text.Json.Nodes.JsonObject target, System.Text.Json.Nodes.JsonNode source)
+    {
+        target.Clear();
+        foreach (var property in source.AsObject().ToList())
+        {
+            source.AsObject().Remove(property.Key);
+            target[property.Key] = property.Value;
+        }
+    }
+}
