@@ -61,7 +61,12 @@ builder.Services.AddSerilog(logger, dispose: true);
 
 builder.Services.AddProtectedSettings(builder.Configuration, settingsDocument);
 builder.Services.AddControllers()
-	.AddJsonOptions(options => options.JsonSerializerOptions.Converters.Add(new JsonStringEnumConverter()));
+	.AddJsonOptions(options =>
+	{
+		// The property names the views and their Mustache templates use, as written.
+		options.JsonSerializerOptions.PropertyNamingPolicy = null;
+		options.JsonSerializerOptions.Converters.Add(new JsonStringEnumConverter());
+	});
 builder.Services.AddHybridCache();
 
 builder.Services.AddSingleton<ISourceInformation, SourceInformation>();

@@ -15,9 +15,9 @@ public class LibraryTests
 
         Assert.Equal(
             ["Details", "Edit", "Messages", "PurgeQueue", "StartRedrive"],
-            actions.EnumerateArray().Select(a => a.GetProperty("name").GetString()));
-        Assert.Equal("11d1c651-d0d3-4774-b62e-77bc43dc1aed", actions[3].GetProperty("actionId").GetString());
-        Assert.Equal("POST", actions[3].GetProperty("method").GetString());
+            actions.EnumerateArray().Select(a => a.GetProperty("Name").GetString()));
+        Assert.Equal("11d1c651-d0d3-4774-b62e-77bc43dc1aed", actions[3].GetProperty("ActionId").GetString());
+        Assert.Equal("POST", actions[3].GetProperty("Method").GetString());
         Assert.Equal(0, unknown.GetArrayLength());
     }
 
@@ -27,9 +27,9 @@ public class LibraryTests
         using var agent = new AgentFactory(settings => settings["Environment"] = "Staging");
         using var client = agent.CreateClient();
 
-        var source = JsonDocument.Parse(await client.GetStringAsync("Heartbeat")).RootElement.GetProperty("source");
+        var source = JsonDocument.Parse(await client.GetStringAsync("Heartbeat")).RootElement.GetProperty("Source");
 
-        Assert.Equal("AWS", source.GetProperty("agentType").GetString());
-        Assert.Equal("Staging", source.GetProperty("environment").GetString());
+        Assert.Equal("AWS", source.GetProperty("AgentType").GetString());
+        Assert.Equal("Staging", source.GetProperty("Environment").GetString());
     }
 }

@@ -10,7 +10,7 @@ namespace Gallerel.Agent.Aws.Tests;
 public class MonitoringTests(AwsStandIn aws)
 {
     private static string? Status(JsonElement resources, string name, string application = Agent.Application)
-        => Agent.Find(resources, name, application)?.GetProperty("statusCode").GetString();
+        => Agent.Find(resources, name, application)?.GetProperty("StatusCode").GetString();
 
     private AmazonSQSClient Sqs() => new(new BasicAWSCredentials("test", "test"), new AmazonSQSConfig { ServiceURL = aws.Endpoint, AuthenticationRegion = "eu-west-1" });
 
@@ -25,17 +25,17 @@ public class MonitoringTests(AwsStandIn aws)
 
         Assert.Equal("Normal", Status(resources, "Prod", "Prod/global"));
         Assert.Equal("Warning", Status(resources, "orders"));
-        Assert.Contains("message", Agent.Find(resources, "orders")!.Value.GetProperty("logText").GetString());
+        Assert.Contains("message", Agent.Find(resources, "orders")!.Value.GetProperty("LogText").GetString());
         Assert.Equal("Error", Status(resources, "orders-dlq"));
         Assert.Equal("Warning", Status(resources, "alerts"));
-        Assert.Equal("The topic has no subscriptions", Agent.Find(resources, "alerts")!.Value.GetProperty("logText").GetString());
+        Assert.Equal("The topic has no subscriptions", Agent.Find(resources, "alerts")!.Value.GetProperty("LogText").GetString());
         Assert.Equal("Normal", Status(resources, "events"));
         Assert.Equal("Error", Status(resources, "nightly"));
         Assert.Equal("Error", Status(resources, "worker"));
-        Assert.Contains("7 error(s)", Agent.Find(resources, "worker")!.Value.GetProperty("logText").GetString());
+        Assert.Contains("7 error(s)", Agent.Find(resources, "worker")!.Value.GetProperty("LogText").GetString());
         Assert.Equal("Error", Status(resources, "high-errors"));
         Assert.Equal("Normal", Status(resources, "north-only", "Prod/eu-north-1"));
-        Assert.Equal(3, Agent.Find(resources, "orders-dlq")!.Value.GetProperty("categoryId").GetInt32());
+        Assert.Equal(3, Agent.Find(resources, "orders-dlq")!.Value.GetProperty("CategoryId").GetInt32());
     }
 
     [Fact]

@@ -137,7 +137,7 @@ public static class Agent
         var response = await GetAsync(client, action, category, resource, application, extra);
         var text = await response.Content.ReadAsStringAsync();
         Assert.True(response.IsSuccessStatusCode, text);
-        return JsonDocument.Parse(text).RootElement.GetProperty("collection").GetProperty("items")[0].GetProperty("data");
+        return JsonDocument.Parse(text).RootElement.GetProperty("Collection").GetProperty("Items")[0].GetProperty("Data");
     }
 
     public static async Task<(HttpStatusCode Status, JsonElement Body)> PostAsync(HttpClient client, string route, string category, string resource, object data, string application = Application)
@@ -165,7 +165,7 @@ public static class Agent
         JsonElement resources;
         do
         {
-            resources = JsonDocument.Parse(await client.GetStringAsync("Heartbeat")).RootElement.GetProperty("resources");
+            resources = JsonDocument.Parse(await client.GetStringAsync("Heartbeat")).RootElement.GetProperty("Resources");
             if (condition(resources))
                 return resources;
             await Task.Delay(250);
@@ -177,5 +177,5 @@ public static class Agent
     }
 
     public static JsonElement? Find(JsonElement resources, string name, string application = Application)
-        => resources.EnumerateArray().Where(r => r.GetProperty("name").GetString() == name && r.GetProperty("application").GetString() == application).Cast<JsonElement?>().FirstOrDefault();
+        => resources.EnumerateArray().Where(r => r.GetProperty("Name").GetString() == name && r.GetProperty("Application").GetString() == application).Cast<JsonElement?>().FirstOrDefault();
 }
