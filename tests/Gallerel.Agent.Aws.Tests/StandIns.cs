@@ -119,7 +119,7 @@ public static class Agent
             ["Sns"] = new JsonObject { ["Enabled"] = true },
             ["EventBridge"] = new JsonObject { ["Enabled"] = true },
             ["Lambda"] = new JsonObject { ["Enabled"] = true },
-            ["CloudWatchAlarms"] = new JsonObject { ["Enabled"] = true }
+            ["CloudWatchAlarms"] = new JsonObject { ["Enabled"] = true, ["InsufficientDataStatus"] = "Warning" }
         });
         change?.Invoke(settings);
     });
