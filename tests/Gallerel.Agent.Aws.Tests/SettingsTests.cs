@@ -22,7 +22,9 @@ public class SettingsTests
         var logPath = Path.Combine(AgentFactory.ContentRoot, "DiagnosticsFiles", "diagnostic.log.json");
         Assert.Equal("9.0.0", settings["Version"]!.GetValue<string>());
         Assert.Equal(logPath, settings["Serilog"]!["LogLevel"]!["WriteTo"]![0]!["Args"]!["path"]!.GetValue<string>());
-        Assert.Contains("\"Level\":\"Information\",\"MessageTemplate\":\"Outbound proxy", File.ReadAllText(logPath));
+        var log = File.ReadAllText(logPath);
+        Assert.Contains("\"Level\":\"Information\",\"MessageTemplate\":\"Outbound proxy", log);
+        Assert.Contains("\"ThreadId\":", log);
 
         using (var again = new AgentFactory(s => s.ReplaceWith(settings.DeepClone())))
         {
