@@ -33,6 +33,15 @@ public class SaveProtectedSettingsService(SettingsDocument document, IConfigurat
         .SelectMany(pair => FindProtectedPaths(pair.Type, pair.Section.RootObject ? [] : [pair.Section.Key], 0))
         .ToList();
 
+    /// <summary>
+    /// The document's top-level keys in section order: a section's key, or a root object's properties.
+    /// </summary>
+    private static readonly List<string> SectionKeys = Sections
+        .SelectMany(pair => pair.Section.RootObject
+            ? pair.Type.GetProperties().Where(p => p.GetCustomAttribute<System.Text.Json.Serialization.JsonIgnoreAttribute>() == null).Select(p => p.Name)
+            : [pair.Section.Key])
+        .ToList();
+
     public Task SaveAsync(SettingsRoot settingsRoot) => WriteAsync(Serialize(settingsRoot));
 
     public string Serialize(SettingsRoot settingsRoot)
@@ -105,12 +114,8 @@ public class SaveProtectedSettingsService(SettingsDocument document, IConfigurat
             ProtectAt(root, path, 0, protector);
         }
 
-        var keys = Sections.SelectMany(pair => pair.Section.RootObject
-                ? pair.Type.GetProperties().Where(p => p.GetCustomAttribute<System.Text.Json.Serialization.JsonIgnoreAttribute>() == null).Select(p => p.Name)
-                : [pair.Section.Key])
-            .ToList();
         var ordered = new JsonObject();
-        foreach (var property in root.OrderBy(p => keys.IndexOf(p.Key) is var i and >= 0 ? i : int.MaxValue).ToList())
+        foreach (var property in root.OrderBy(p => SectionKeys.IndexOf(p.Key) is var i and >= 0 ? i : int.MaxValue).ToList())
         {
             root.Remove(property.Key);
             ordered[property.Key] = property.Value;
