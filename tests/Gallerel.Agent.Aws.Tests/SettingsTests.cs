@@ -1,4 +1,6 @@
 using System.Net;
+using System.Net.Http.Json;
+using System.Text.Json.Nodes;
 using Gallerel.Agent.Aws.Settings;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
@@ -26,12 +28,12 @@ public class SettingsTests
         Assert.Contains("\"Level\":\"Information\",\"MessageTemplate\":\"Outbound proxy", log);
         Assert.Contains("\"ThreadId\":", log);
 
-        using (var again = new AgentFactory(s => s.ReplaceWith(settings.DeepClone())))
+        using (var again = new AgentFactory(s => s.ReplaceContentWith(settings.DeepClone())))
         {
             using var client = again.CreateClient();
         }
 
-        Assert.Equal(firstText, File.ReadAllText(AgentFactory.SettingsPath));
+        Assert.Equal(JsonNode.Parse(firstText)!.ToJsonString(), File.ReadAllText(AgentFactory.SettingsPath));
     }
 
     [Fact]
@@ -58,11 +60,42 @@ public class SettingsTests
         var view = await Agent.ViewAsync(client, "Details", "SQS Queue", "orders");
         Assert.False(view.GetProperty("HasError").GetBoolean());
     }
+
+    [Fact]
+    public async Task ApiCertificateStore_KeepsTheCertificateInTheWebApiAndReadsTheSecretBackThroughIt()
+    {
+        using var webApi = new WebApiStandIn();
+        JsonObject saved;
+        using (var agent = Agent.WithAccount(change: settings => settings["SecretManagement"] = new JsonObject
+        {
+            ["DefaultCertificateStoreId"] = "ApiCertificateStore",
+            ["CertificateProvider"] = new JsonObject { ["ApiCertificateStore"] = new JsonObject { ["Url"] = webApi.Endpoint } }
+        }))
+        {
+            using var client = agent.CreateClient();
+            var answer = await client.PostAsJsonAsync("RemoteConfiguration", AgentFactory.ReadSettings());
+
+            Assert.True(answer.StatusCode == HttpStatusCode.OK, await answer.Content.ReadAsStringAsync());
+            Assert.Equal("test", agent.Services.GetRequiredService<IOptionsMonitor<AgentSettingsModel>>().CurrentValue.Monitoring.Accounts[0].SecretAccessKey);
+        }
+
+        saved = AgentFactory.ReadSettings();
+        var stored = Agent.Account(saved)["SecretAccessKey"]!.GetValue<string>();
+        Assert.StartsWith("AES256-RSA-OAEP:", stored);
+        using var http = new HttpClient();
+        var held = await http.GetFromJsonAsync<List<string>>($"{webApi.Endpoint}/certificates?subject={Uri.EscapeDataString("CN=Gallerel.Agent.Aws")}");
+        Assert.Equal(stored.Split(':')[1], System.Security.Cryptography.X509Certificates.X509CertificateLoader.LoadPkcs12(Convert.FromBase64String(Assert.Single(held!)), null).Thumbprint);
+        Assert.False(Directory.Exists(Path.Combine(AgentFactory.ContentRoot, "Certificates")));
+
+        using var again = new AgentFactory(s => s.ReplaceContentWith(saved));
+        using var againClient = again.CreateClient();
+        Assert.Equal("test", again.Services.GetRequiredService<IOptionsMonitor<AgentSettingsModel>>().CurrentValue.Monitoring.Accounts[0].SecretAccessKey);
+    }
 }
 
 internal static class JsonObjectExtensions
 {
-    public static void ReplaceWith(this System.Text.Json.Nodes.JsonObject target, System.Text.Json.Nodes.JsonNode source)
+    public static void ReplaceContentWith(this System.Text.Json.Nodes.JsonObject target, System.Text.Json.Nodes.JsonNode source)
     {
         target.Clear();
         foreach (var property in source.AsObject().ToList())

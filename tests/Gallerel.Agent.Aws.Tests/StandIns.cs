@@ -91,6 +91,8 @@ public sealed class AwsStandIn : StandInProcess
 
 public sealed class LlmStandIn() : StandInProcess("stubs/llm/llm_standin.py", "llama3.2");
 
+public sealed class WebApiStandIn() : StandInProcess("stubs/webapi/webapi_standin.py");
+
 [CollectionDefinition("aws")]
 public class AwsCollection : ICollectionFixture<AwsStandIn>;
 

@@ -1,6 +1,7 @@
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using System.Text.Json;
 
 namespace Gallerel.Libraries.SecretManagement.Configuration;
 
@@ -15,6 +16,8 @@ public class SettingsValueProtector(SecretManagementModel settings, string baseD
     public const string AlgorithmId = "AES256-RSA-OAEP";
 
     private const string Prefix = AlgorithmId + ":";
+
+    private static readonly HttpClient WebApi = new();
 
     public static bool IsProtected(string? value) => value != null && value.StartsWith(Prefix, StringComparison.Ordinal);
 
@@ -74,6 +77,7 @@ public class SettingsValueProtector(SecretManagementModel settings, string baseD
     {
         "FileCertificateStore" => settings.CertificateProvider.FileCertificateStore,
         "WindowsCertificateStore" => settings.CertificateProvider.WindowsCertificateStore,
+        "ApiCertificateStore" => settings.CertificateProvider.ApiCertificateStore,
         _ => throw new NotSupportedException($"Certificate store '{settings.DefaultCertificateStoreId}' is not available to this agent.")
     };
 
@@ -116,8 +120,23 @@ public class SettingsValueProtector(SecretManagementModel settings, string baseD
         }
     }
 
+    /// <summary>
+    /// The certificates resource of the Gallerel Web API: GET ?subject= gives the stored certificates
+    /// of that subject as Base64 PFX texts, POST {Subject, Pfx} stores one.
+    /// </summary>
+    private Uri ApiCertificatesUri => new(new Uri(settings.CertificateProvider.ApiCertificateStore.Url.TrimEnd('/') + "/"), "certificates");
+
     private IEnumerable<X509Certificate2> LoadCertificates()
     {
+        if (settings.DefaultCertificateStoreId == "ApiCertificateStore")
+        {
+            using var response = WebApi.Send(new HttpRequestMessage(HttpMethod.Get, $"{ApiCertificatesUri}?subject={Uri.EscapeDataString(StoreSettings.Subject)}"));
+            response.EnsureSuccessStatusCode();
+            return JsonSerializer.Deserialize<List<string>>(response.Content.ReadAsStream())!
+                .Select(pfx => X509CertificateLoader.LoadPkcs12(Convert.FromBase64String(pfx), null, X509KeyStorageFlags.Exportable))
+                .ToList();
+        }
+
         if (settings.DefaultCertificateStoreId == "WindowsCertificateStore")
         {
             using var x509Store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
@@ -135,6 +154,14 @@ public class SettingsValueProtector(SecretManagementModel settings, string baseD
 
     private void SaveCertificate(string thumbprint, byte[] pfx)
     {
+        if (settings.DefaultCertificateStoreId == "ApiCertificateStore")
+        {
+            var body = JsonSerializer.Serialize(new { StoreSettings.Subject, Pfx = Convert.ToBase64String(pfx) });
+            using var response = WebApi.Send(new HttpRequestMessage(HttpMethod.Post, ApiCertificatesUri) { Content = new StringContent(body, Encoding.UTF8, "application/json") });
+            response.EnsureSuccessStatusCode();
+            return;
+        }
+
         if (settings.DefaultCertificateStoreId == "WindowsCertificateStore")
         {
             using var x509Store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
