@@ -15,17 +15,10 @@ namespace OllamaSharp;
 public class OllamaApiClient : IChatClient
 {
     private readonly HttpClient _client;
-    private readonly bool _ownsClient;
 
     public OllamaApiClient(Uri uri, string defaultModel = "")
-        : this(new HttpClient { BaseAddress = uri, Timeout = Timeout.InfiniteTimeSpan }, defaultModel)
     {
-        _ownsClient = true;
-    }
-
-    public OllamaApiClient(HttpClient client, string defaultModel = "")
-    {
-        _client = client;
+        _client = new HttpClient { BaseAddress = uri, Timeout = Timeout.InfiniteTimeSpan };
         SelectedModel = defaultModel;
     }
 
@@ -33,8 +26,6 @@ public class OllamaApiClient : IChatClient
     /// The model used when the chat options name none.
     /// </summary>
     public string SelectedModel { get; set; }
-
-    public Uri? Uri => _client.BaseAddress;
 
     public async Task<ChatResponse> GetResponseAsync(IEnumerable<ChatMessage> messages, ChatOptions? options = null, CancellationToken cancellationToken = default)
     {
@@ -81,8 +72,7 @@ public class OllamaApiClient : IChatClient
 
     public void Dispose()
     {
-        if (_ownsClient)
-            _client.Dispose();
+        _client.Dispose();
         GC.SuppressFinalize(this);
     }
 

@@ -9,13 +9,6 @@ using Amazon.Runtime;
 
 namespace Amazon.Account
 {
-    public class RegionOptStatus(string value) : ConstantClass(value)
-    {
-        public static readonly RegionOptStatus ENABLED = new("ENABLED");
-        public static readonly RegionOptStatus ENABLED_BY_DEFAULT = new("ENABLED_BY_DEFAULT");
-        public static readonly RegionOptStatus DISABLED = new("DISABLED");
-    }
-
     public class AmazonAccountConfig : ServiceConfig;
 
     public interface IAmazonAccount : IDisposable
@@ -43,7 +36,6 @@ namespace Amazon.Account.Model
     public class Region
     {
         public string? RegionName { get; set; }
-        public RegionOptStatus? RegionOptStatus { get; set; }
     }
 
     public class ListRegionsResponse : AmazonWebServiceResponse

@@ -11,7 +11,6 @@ namespace Amazon.CloudWatch
 {
     public class ScanBy(string value) : ConstantClass(value)
     {
-        public static readonly ScanBy TimestampAscending = new("TimestampAscending");
         public static readonly ScanBy TimestampDescending = new("TimestampDescending");
     }
 

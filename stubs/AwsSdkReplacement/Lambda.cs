@@ -12,13 +12,10 @@ namespace Amazon.Lambda
     public class InvocationType(string value) : ConstantClass(value)
     {
         public static readonly InvocationType RequestResponse = new("RequestResponse");
-        public static readonly InvocationType Event = new("Event");
-        public static readonly InvocationType DryRun = new("DryRun");
     }
 
     public class LogType(string value) : ConstantClass(value)
     {
-        public static readonly LogType None = new("None");
         public static readonly LogType Tail = new("Tail");
     }
 
@@ -69,7 +66,6 @@ namespace Amazon.Lambda
                 response.StatusCode = (int)raw.StatusCode;
                 response.FunctionError = raw.Headers.TryGetValues("X-Amz-Function-Error", out var error) ? error.First() : null;
                 response.LogResult = raw.Headers.TryGetValues("X-Amz-Log-Result", out var log) ? log.First() : null;
-                response.ExecutedVersion = raw.Headers.TryGetValues("X-Amz-Executed-Version", out var version) ? version.First() : null;
             }
 
             return response;
@@ -149,7 +145,6 @@ namespace Amazon.Lambda.Model
         public int StatusCode { get; set; }
         public string? FunctionError { get; set; }
         public string? LogResult { get; set; }
-        public string? ExecutedVersion { get; set; }
         public MemoryStream? Payload { get; set; }
     }
 }

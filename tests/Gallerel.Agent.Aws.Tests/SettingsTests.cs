@@ -11,7 +11,7 @@ namespace Gallerel.Agent.Aws.Tests;
 public class SettingsTests
 {
     [Fact]
-    public async Task FirstStart_UpgradesTheShippedDocumentOnceAndLogsToTheDiagnosticFile()
+    public void FirstStart_UpgradesTheShippedDocumentOnceAndLogsToTheDiagnosticFile()
     {
         string firstText;
         using (var agent = new AgentFactory())

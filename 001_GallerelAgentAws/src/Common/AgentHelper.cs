@@ -210,6 +210,7 @@ public static class AgentHelper
     public static string FormatUtc(DateTime? value) => value.HasValue
         ? value.Value.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)
         : string.Empty;
+
     /// <summary>
     /// Formats a retention period given in seconds (an SQS attribute), e.g. "345600" as "4 days" and
     /// "5400" as "1 hour 30 minutes". "-" when there is no valid value.

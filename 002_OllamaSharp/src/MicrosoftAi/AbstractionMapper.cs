@@ -25,16 +25,14 @@ internal static class AbstractionMapper
                 callNames[call.CallId] = call.Name;
 
             var text = string.Concat(message.Contents.OfType<TextContent>().Select(c => c.Text));
-            var images = message.Contents.OfType<DataContent>().Where(d => d.HasTopLevelMediaType("image")).Select(d => Convert.ToBase64String(d.Data.ToArray())).ToArray();
             var results = message.Contents.OfType<FunctionResultContent>().ToList();
 
-            if (text.Length > 0 || calls.Count > 0 || images.Length > 0 || results.Count == 0)
+            if (text.Length > 0 || calls.Count > 0 || results.Count == 0)
             {
                 mapped.Add(new Message
                 {
                     Role = message.Role.Value,
                     Content = text,
-                    Images = images.Length > 0 ? images : null,
                     ToolCalls = calls.Count > 0
                         ? calls.Select(c => new Message.ToolCall
                         {
@@ -65,12 +63,6 @@ internal static class AbstractionMapper
             Model = options?.ModelId ?? defaultModel,
             Messages = mapped,
             Stream = stream,
-            Format = options?.ResponseFormat switch
-            {
-                ChatResponseFormatJson { Schema: { } schema } => schema,
-                ChatResponseFormatJson => "json",
-                _ => null
-            },
             Options = options == null ? null : new RequestOptions
             {
                 Temperature = options.Temperature,
@@ -126,8 +118,6 @@ internal static class AbstractionMapper
         var contents = new List<AIContent>();
         if (message == null)
             return contents;
-        if (!string.IsNullOrEmpty(message.Thinking))
-            contents.Add(new TextReasoningContent(message.Thinking));
         if (!string.IsNullOrEmpty(message.Content))
             contents.Add(new TextContent(message.Content));
         foreach (var call in message.ToolCalls ?? [])

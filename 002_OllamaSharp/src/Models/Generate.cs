@@ -2,48 +2,15 @@ using System.Text.Json.Serialization;
 
 namespace OllamaSharp.Models;
 
-public class GenerateRequest : OllamaRequest
+/// <summary>
+/// Listed by the serialization context and not used by the client; its object-typed format keeps
+/// the context's metadata for it without a fast path.
+/// </summary>
+public class GenerateRequest
 {
-    [JsonPropertyName("model")]
-    public string Model { get; set; } = null!;
-
-    [JsonPropertyName("prompt")]
-    public string? Prompt { get; set; }
-
-    [JsonPropertyName("suffix")]
-    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-    public string? Suffix { get; set; }
-
-    [JsonPropertyName("images")]
-    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-    public string[]? Images { get; set; }
-
     [JsonPropertyName("format")]
     [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
     public object? Format { get; set; }
-
-    [JsonPropertyName("options")]
-    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-    public RequestOptions? Options { get; set; }
-
-    [JsonPropertyName("system")]
-    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-    public string? System { get; set; }
-
-    [JsonPropertyName("template")]
-    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-    public string? Template { get; set; }
-
-    [JsonPropertyName("stream")]
-    public bool Stream { get; set; } = true;
-
-    [JsonPropertyName("raw")]
-    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-    public bool? Raw { get; set; }
-
-    [JsonPropertyName("keep_alive")]
-    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-    public string? KeepAlive { get; set; }
 }
 
 public class GenerateResponseStream
@@ -132,10 +99,6 @@ public class RequestOptions
     [JsonPropertyName("num_predict")]
     [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
     public int? NumPredict { get; set; }
-
-    [JsonPropertyName("num_ctx")]
-    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-    public int? NumCtx { get; set; }
 
     [JsonPropertyName("stop")]
     [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]

@@ -114,68 +114,24 @@ public class ProjectorInfo
     public IDictionary<string, object> ExtraInfo { get; set; } = null!;
 }
 
-public class ShowModelRequest : OllamaRequest
-{
-    [JsonPropertyName("model")]
-    public string? Model { get; set; }
-}
+// Types the serialization context lists that the client does not use; of ShowModelResponse only the
+// members that carry ModelInfo and ProjectorInfo, whose metadata the context holds, are kept.
+public class ShowModelRequest;
 
 public class ShowModelResponse
 {
-    [JsonPropertyName("license")]
-    public string? License { get; set; }
-
-    [JsonPropertyName("modelfile")]
-    public string? Modelfile { get; set; }
-
-    [JsonPropertyName("parameters")]
-    public string? Parameters { get; set; }
-
-    [JsonPropertyName("template")]
-    public string? Template { get; set; }
-
-    [JsonPropertyName("system")]
-    public string? System { get; set; }
-
-    [JsonPropertyName("details")]
-    public Details Details { get; set; } = null!;
-
     [JsonPropertyName("model_info")]
     public ModelInfo Info { get; set; } = null!;
 
     [JsonPropertyName("projector_info")]
     public ProjectorInfo? Projector { get; set; }
-
-    [JsonPropertyName("capabilities")]
-    public string[]? Capabilities { get; set; }
 }
 
-public class DeleteModelRequest : OllamaRequest
-{
-    [JsonPropertyName("model")]
-    public string? Model { get; set; }
-}
+public class DeleteModelRequest;
 
-public class CreateModelRequest : OllamaRequest
-{
-    [JsonPropertyName("model")]
-    public string? Model { get; set; }
+public class CreateModelRequest;
 
-    [JsonPropertyName("from")]
-    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-    public string? From { get; set; }
-
-    [JsonPropertyName("system")]
-    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-    public string? System { get; set; }
-
-    [JsonPropertyName("template")]
-    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-    public string? Template { get; set; }
-
-    [JsonPropertyName("stream")]
-    public bool Stream { get; set; }
-}
+public class CreateModelResponse;
 
 public class PullModelRequest : OllamaRequest
 {
@@ -191,42 +147,11 @@ public class PullModelRequest : OllamaRequest
     public bool? Stream { get; set; }
 }
 
-public class PushModelRequest : OllamaRequest
-{
-    [JsonPropertyName("model")]
-    public string? Model { get; set; }
+public class PullModelResponse;
 
-    [JsonPropertyName("insecure")]
-    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-    public bool? Insecure { get; set; }
+public class PushModelRequest;
 
-    [JsonPropertyName("stream")]
-    public bool Stream { get; set; }
-}
-
-/// <summary>
-/// A progress line of create, pull and push.
-/// </summary>
-public class ModelProgressResponse
-{
-    [JsonPropertyName("status")]
-    public string? Status { get; set; }
-
-    [JsonPropertyName("digest")]
-    public string? Digest { get; set; }
-
-    [JsonPropertyName("total")]
-    public long Total { get; set; }
-
-    [JsonPropertyName("completed")]
-    public long Completed { get; set; }
-}
-
-public class CreateModelResponse : ModelProgressResponse;
-
-public class PullModelResponse : ModelProgressResponse;
-
-public class PushModelResponse : ModelProgressResponse;
+public class PushModelResponse;
 
 public class EmbedRequest : OllamaRequest
 {

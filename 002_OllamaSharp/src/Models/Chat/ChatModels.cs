@@ -17,20 +17,12 @@ public class ChatRequest : OllamaRequest
     [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
     public IEnumerable<Tool>? Tools { get; set; }
 
-    [JsonPropertyName("format")]
-    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-    public object? Format { get; set; }
-
     [JsonPropertyName("options")]
     [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
     public RequestOptions? Options { get; set; }
 
     [JsonPropertyName("stream")]
     public bool Stream { get; set; } = true;
-
-    [JsonPropertyName("keep_alive")]
-    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-    public string? KeepAlive { get; set; }
 }
 
 public class Message
@@ -40,14 +32,6 @@ public class Message
 
     [JsonPropertyName("content")]
     public string? Content { get; set; }
-
-    [JsonPropertyName("thinking")]
-    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-    public string? Thinking { get; set; }
-
-    [JsonPropertyName("images")]
-    [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-    public string[]? Images { get; set; }
 
     [JsonPropertyName("tool_calls")]
     [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
@@ -69,10 +53,6 @@ public class Message
 
     public class Function
     {
-        [JsonPropertyName("index")]
-        [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
-        public int? Index { get; set; }
-
         [JsonPropertyName("name")]
         public string? Name { get; set; }
 
@@ -164,21 +144,9 @@ public class ChatDoneResponseStream : ChatResponseStream
     [JsonPropertyName("done_reason")]
     public string? DoneReason { get; set; }
 
-    [JsonPropertyName("total_duration")]
-    public long TotalDuration { get; set; }
-
-    [JsonPropertyName("load_duration")]
-    public long LoadDuration { get; set; }
-
     [JsonPropertyName("prompt_eval_count")]
     public int PromptEvalCount { get; set; }
 
-    [JsonPropertyName("prompt_eval_duration")]
-    public long PromptEvalDuration { get; set; }
-
     [JsonPropertyName("eval_count")]
     public int EvalCount { get; set; }
-
-    [JsonPropertyName("eval_duration")]
-    public long EvalDuration { get; set; }
 }

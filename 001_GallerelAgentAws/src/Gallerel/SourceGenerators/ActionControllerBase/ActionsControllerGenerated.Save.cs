@@ -1,3 +1,4 @@
+// Declares the Save methods that the generated Save actions of ActionsControllerGenerated.g.cs call.
 namespace Gallerel.SourceGenerators.ActionControllerBase
 {
     public abstract partial class ActionsControllerGenerated
