@@ -19,6 +19,14 @@ public class SettingsValueProtector(SecretManagementModel settings, string baseD
 
     private static readonly HttpClient WebApi = new();
 
+    /// <summary>
+    /// The store's certificates, read once per protector: a save or a load protects or unprotects
+    /// every value with the same store.
+    /// </summary>
+    private List<X509Certificate2>? _certificates;
+
+    private List<X509Certificate2> Certificates => _certificates ??= LoadCertificates();
+
     public static bool IsProtected(string? value) => value != null && value.StartsWith(Prefix, StringComparison.Ordinal);
 
     public string Protect(string value)
@@ -29,7 +37,7 @@ public class SettingsValueProtector(SecretManagementModel settings, string baseD
         if (settings.DefaultAlgorithmId != AlgorithmId)
             throw new NotSupportedException($"Protection algorithm '{settings.DefaultAlgorithmId}' is not supported. Use '{AlgorithmId}'.");
 
-        using var certificate = GetProtectionCertificate();
+        var certificate = GetProtectionCertificate();
         using var rsa = certificate.GetRSAPublicKey()!;
 
         var key = RandomNumberGenerator.GetBytes(32);
@@ -56,7 +64,7 @@ public class SettingsValueProtector(SecretManagementModel settings, string baseD
         if (parts.Length != 5)
             throw new CryptographicException("The protected settings value is malformed.");
 
-        using var certificate = FindCertificate(parts[0])
+        var certificate = FindCertificate(parts[0])
             ?? throw new CryptographicException($"The certificate '{parts[0]}' that protects a settings value was not found.");
         using var rsa = certificate.GetRSAPrivateKey()!;
 
@@ -89,7 +97,7 @@ public class SettingsValueProtector(SecretManagementModel settings, string baseD
     {
         var store = StoreSettings;
         var threshold = DateTime.Now.AddDays(store.ExpirationThresholdDays);
-        var current = LoadCertificates()
+        var current = Certificates
             .Where(c => c.Subject == store.Subject && c.HasPrivateKey && c.NotAfter > threshold)
             .OrderByDescending(c => c.NotAfter)
             .FirstOrDefault();
@@ -105,11 +113,13 @@ public class SettingsValueProtector(SecretManagementModel settings, string baseD
         using var created = request.CreateSelfSigned(DateTimeOffset.Now.AddMinutes(-5), DateTimeOffset.Now.AddDays(store.CertificateValidityDays));
         var pfx = created.Export(X509ContentType.Pfx);
         SaveCertificate(created.Thumbprint, pfx);
-        return X509CertificateLoader.LoadPkcs12(pfx, null, X509KeyStorageFlags.Exportable);
+        var loaded = X509CertificateLoader.LoadPkcs12(pfx, null, X509KeyStorageFlags.Exportable);
+        Certificates.Add(loaded);
+        return loaded;
     }
 
     private X509Certificate2? FindCertificate(string thumbprint)
-        => LoadCertificates().FirstOrDefault(c => string.Equals(c.Thumbprint, thumbprint, StringComparison.OrdinalIgnoreCase));
+        => Certificates.FirstOrDefault(c => string.Equals(c.Thumbprint, thumbprint, StringComparison.OrdinalIgnoreCase));
 
     private string CertificateDirectory
     {
@@ -126,7 +136,7 @@ public class SettingsValueProtector(SecretManagementModel settings, string baseD
     /// </summary>
     private Uri ApiCertificatesUri => new(new Uri(settings.CertificateProvider.ApiCertificateStore.Url.TrimEnd('/') + "/"), "certificates");
 
-    private IEnumerable<X509Certificate2> LoadCertificates()
+    private List<X509Certificate2> LoadCertificates()
     {
         if (settings.DefaultCertificateStoreId == "ApiCertificateStore")
         {
