@@ -83,19 +83,7 @@ namespace Amazon.Lambda.Model
     public class FunctionConfiguration
     {
         public string? FunctionName { get; set; }
-        public string? FunctionArn { get; set; }
-        public Amazon.Lambda.Runtime? Runtime { get; set; }
-        public PackageType? PackageType { get; set; }
-        public string? Handler { get; set; }
-        public int? MemorySize { get; set; }
         public int? Timeout { get; set; }
-        public string? LastModified { get; set; }
-        public string? Description { get; set; }
-        public State? State { get; set; }
-        public string? StateReason { get; set; }
-        public LastUpdateStatus? LastUpdateStatus { get; set; }
-        public string? LastUpdateStatusReason { get; set; }
-        public DeadLetterConfig? DeadLetterConfig { get; set; }
     }
 
     public class ListFunctionsRequest : AmazonWebServiceRequest
