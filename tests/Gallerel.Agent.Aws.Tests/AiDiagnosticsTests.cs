@@ -53,12 +53,14 @@ public class AiDiagnosticsTests : IClassFixture<LlmStandIn>
         Assert.NotEmpty(details.GetProperty("NextSteps").GetString()!);
         Assert.True(details.GetProperty("IsConfigured").GetBoolean());
 
-        await Agent.WaitForHeartbeatAsync(client, r => Agent.Find(r, "Nod-AI-nite", "AI Diagnostics")?.GetProperty("StatusCode").GetString() == "Normal");
+        await Task.Delay(2500);
+        Assert.Equal("Error", Agent.Find(await Agent.WaitForHeartbeatAsync(client, _ => true), "Nod-AI-nite", "AI Diagnostics")!.Value.GetProperty("StatusCode").GetString());
         Assert.Equal("Error", (await DetailsAsync(client)).GetProperty("StatusText").GetString());
 
         var cleared = await client.PostAsync("Actions/clearaidiagnostics", null);
         Assert.Equal(HttpStatusCode.OK, cleared.StatusCode);
         Assert.Equal("Healthy", (await DetailsAsync(client)).GetProperty("StatusText").GetString());
+        await Agent.WaitForHeartbeatAsync(client, r => Agent.Find(r, "Nod-AI-nite", "AI Diagnostics")?.GetProperty("StatusCode").GetString() == "Normal");
         Assert.True(DateTimeOffset.TryParse(AgentFactory.ReadSettings()["AiDiagnostics"]!["ClearTime"]!.GetValue<string>(), out _));
         await Task.Delay(2500);
         Assert.Equal("Healthy", (await DetailsAsync(client)).GetProperty("StatusText").GetString());

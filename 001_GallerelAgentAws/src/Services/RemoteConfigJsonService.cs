@@ -106,7 +106,7 @@ public class RemoteConfigJsonService : IRemoteConfigJsonService
         // sets the display order.
         SchemaContainersWithTestId containersSchema = new(ContainerType.Tabs)
                                                       {
-                                                          testId = "Gallerel.Agent.Aws-tabs-root"
+                                                          testId = "Gallerel.Agent.Aws-tabs-settings"
                                                       };
 
         // The fields returned by GetGeneralFileds use absolute paths such as

@@ -211,6 +211,7 @@ public abstract class AwsActionServiceBase(
         Action<TSpecific> apply)
         where TSpecific : SpecificResourceSettings, new()
     {
+        TSpecific? added = null;
         try
         {
             // Only the first matching entry is used; a later duplicate stays untouched.
@@ -230,6 +231,7 @@ public abstract class AwsActionServiceBase(
                     // one.
                     specific = new TSpecific { Name = resourceName, Region = region };
                     specifics.Add(specific);
+                    added = specific;
                 }
 
                 // A null description keeps the old one, while an empty string clears it.
@@ -253,6 +255,9 @@ public abstract class AwsActionServiceBase(
         catch (Exception ex)
         {
             Logger.LogError(ex, "Error saving thresholds for {Category} '{Name}'", CategoryName, resourceName);
+            // A new entry leaves the live settings again, so a later save does not write it.
+            if (added is not null)
+                specifics.Remove(added);
             // Any failure, including a validation error raised inside apply, becomes a failed
             // result instead of an exception.
             return AwsActionResult.Failed("Save Failed", $"Failed to save thresholds for '{resourceName}'",

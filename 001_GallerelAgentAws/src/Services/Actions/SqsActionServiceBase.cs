@@ -540,6 +540,13 @@ public abstract class SqsActionServiceBase : AwsActionServiceBase
 
                 foreach (var message in messages)
                 {
+                    // A batch that would pass the cap is cut off there, so at most 100 distinct
+                    // messages are kept.
+                    if (peeked.Count == ViewMessagesMaxPeeked)
+                    {
+                        break;
+                    }
+
                     // TryAdd keeps the first copy of a repeated message id.
                     peeked.TryAdd(message.MessageId, message);
                 }

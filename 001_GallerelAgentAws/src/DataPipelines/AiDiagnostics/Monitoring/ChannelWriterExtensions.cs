@@ -3,7 +3,7 @@
  * status message to the monitor channel. The result object is changed in place, so the caller's
  * instance carries the state from one scan to the next. An Error or Warning that has not been
  * manually cleared survives a later Ok scan; only its last-scan fields are refreshed. The message
- * that is written always carries the statusCode passed in, not the status kept on the result.
+ * that is written carries the status kept on the result, so a kept Error or Warning is sent again.
  */
 using System.Threading.Channels;
 using Gallerel.Agent.Aws.DataPipelines.AiDiagnostics.Monitoring.Models;
@@ -71,7 +71,7 @@ public static class ChannelWriterExtensions
             Type = SourceType.AIDiagnostics,
             AIDiagnosticsType = new()
             {
-                StatusCode = statusCode,
+                StatusCode = _aIDiagnosticsResult.StatusCode,
                 IntervalInSeconds = internalInseconds
             },
             ResourceUpdateInterval = TimeSpan.FromSeconds(internalInseconds)
