@@ -50,7 +50,7 @@ namespace Gallerel.Agent.Aws.Controllers
         /// Read each time the diagnostics details view is built, so the view shows whatever status,
         /// timestamp and analysis this instance holds at that moment.
         /// </summary>
-        private readonly AIDiagnosticsResult _aIDiagnosticsResult;
+        private readonly AIDiagnosticsResult _aiDiagnosticsResult;
         /// <summary>
         /// Taken once in the constructor; ClearAiDiagnostics sets ClearTime on this same object
         /// before saving it, so the new value is also visible for the rest of the request.
@@ -85,12 +85,12 @@ namespace Gallerel.Agent.Aws.Controllers
 		/// <summary>
 		/// Clears the AI diagnostics error state.
 		/// </summary>
-		/// <param name="aIDiagnosticsResult">The AI diagnostics result to clear.</param>
+		/// <param name="aiDiagnosticsResult">The AI diagnostics result to clear.</param>
 		/// <param name="saveProtectedSettingsService">Protected settings service for saving encrypted settings.</param>
 		/// <returns>An API collection DTO indicating success.</returns>
 		[Route("clearaidiagnostics")]
         [HttpPost]
-        public async Task<IActionResult> ClearAiDiagnostics([FromServices] AIDiagnosticsResult aIDiagnosticsResult, [FromServices] ISaveProtectedSettingsService saveProtectedSettingsService)
+        public async Task<IActionResult> ClearAiDiagnostics([FromServices] AIDiagnosticsResult aiDiagnosticsResult, [FromServices] ISaveProtectedSettingsService saveProtectedSettingsService)
         {
             // Any exception here, including one from saving the settings, yields a plain-text 500
             // body rather than an error collection.
@@ -99,13 +99,13 @@ namespace Gallerel.Agent.Aws.Controllers
                 _logger.LogInformation("Clearing AI Diagnostics error state");
 
                 // Reset the AI diagnostics result
-                aIDiagnosticsResult.IsManuallyCleared = true;
+                aiDiagnosticsResult.IsManuallyCleared = true;
                 // The result object is changed in place rather than replaced, so any holder of the
                 // same instance sees the Healthy status, the manual-clear flag and this analysis
                 // text at once.
-                aIDiagnosticsResult.StatusCode = ResourceStatusCodeDto.Healthy;
-                aIDiagnosticsResult.Analysis = "AI Diagnostics state manually cleared by user";
-                aIDiagnosticsResult.LastScanTimestamp = DateTime.UtcNow;
+                aiDiagnosticsResult.StatusCode = ResourceStatusCodeDto.Healthy;
+                aiDiagnosticsResult.Analysis = "AI Diagnostics state manually cleared by user";
+                aiDiagnosticsResult.LastScanTimestamp = DateTime.UtcNow;
 
                 // Set ClearTime in settings
                 var now = DateTimeOffset.Now;
@@ -167,26 +167,26 @@ namespace Gallerel.Agent.Aws.Controllers
                 var isConfigured = ValidateAIDiagnosticsConfiguration(_aiDiagnosticsSettingsModel);
 
                 // Parse AI analysis
-                var (whatWentWrong, whyItMatters, nextSteps) = ParseAIAnalysis(_aIDiagnosticsResult.Analysis);
+                var (whatWentWrong, whyItMatters, nextSteps) = ParseAIAnalysis(_aiDiagnosticsResult.Analysis);
 
                 // Anonymous object whose property names are what the view binds to. LastAnalyzed
                 // reads "Never" while Timestamp is still default(DateTime); otherwise it is a
                 // relative age such as "5 minutes ago".
                 var status = new
                 {
-                    StatusCode = _aIDiagnosticsResult.StatusCode,
-                    StatusText = GetStatusText(_aIDiagnosticsResult.StatusCode),
-                    StatusClass = GetStatusClass(_aIDiagnosticsResult.StatusCode),
-                    StatusIcon = GetStatusIcon(_aIDiagnosticsResult.StatusCode),
-                    Timestamp = _aIDiagnosticsResult.Timestamp,
-                    LastAnalyzed = _aIDiagnosticsResult.Timestamp == default(DateTime) ? "Never" : GetRelativeTime(_aIDiagnosticsResult.Timestamp),
+                    StatusCode = _aiDiagnosticsResult.StatusCode,
+                    StatusText = GetStatusText(_aiDiagnosticsResult.StatusCode),
+                    StatusClass = GetStatusClass(_aiDiagnosticsResult.StatusCode),
+                    StatusIcon = GetStatusIcon(_aiDiagnosticsResult.StatusCode),
+                    Timestamp = _aiDiagnosticsResult.Timestamp,
+                    LastAnalyzed = _aiDiagnosticsResult.Timestamp == default(DateTime) ? "Never" : GetRelativeTime(_aiDiagnosticsResult.Timestamp),
                     ScanInterval = _aiDiagnosticsSettingsModel.GetIntervalInSeconds(),
                     IsConfigured = isConfigured,
-                    HasAnalysis = !string.IsNullOrEmpty(_aIDiagnosticsResult.Analysis),
+                    HasAnalysis = !string.IsNullOrEmpty(_aiDiagnosticsResult.Analysis),
                     WhatWentWrong = whatWentWrong,
                     WhyItMatters = whyItMatters,
                     NextSteps = nextSteps,
-                    RawAnalysis = _aIDiagnosticsResult.Analysis ?? "No analysis available"
+                    RawAnalysis = _aiDiagnosticsResult.Analysis ?? "No analysis available"
                 };
 
                 // Nothing here awaits real work; Task.FromResult only wraps the built object so it
@@ -549,7 +549,7 @@ namespace Gallerel.Agent.Aws.Controllers
         /// <param name="logger">Logger instance.</param>
 		/// <param name="categoryTypes">Category type service for resource type handling.</param>
 		/// <param name="aiDiagnosticsSettingsModelOptions">Options snapshot provider for AI diagnostics settings, required for per-request configuration resolution in sidecar.</param>
-		/// <param name="aIDiagnosticsResult">Singleton AI diagnostics result container. Resolved from root DI because the AgentConfigurationChangeTracker must always share the same instance.</param>
+		/// <param name="aiDiagnosticsResult">Singleton AI diagnostics result container. Resolved from root DI because the AgentConfigurationChangeTracker must always share the same instance.</param>
 		/// <param name="accountActionService">AWS Account action service.</param>
 		/// <param name="sqsQueueActionService">SQS queue action service.</param>
 		/// <param name="sqsDeadLetterQueueActionService">SQS dead-letter queue action service.</param>
@@ -561,7 +561,7 @@ namespace Gallerel.Agent.Aws.Controllers
 			ILogger<ActionsController> logger,
 			CategoryTypeService categoryTypes,
 			IOptionsSnapshot<AiDiagnosticsSettingsModel> aiDiagnosticsSettingsModelOptions,
-			AIDiagnosticsResult aIDiagnosticsResult,
+			AIDiagnosticsResult aiDiagnosticsResult,
 			IAccountActionService accountActionService,
 			ISqsQueueActionService sqsQueueActionService,
 			ISqsDeadLetterQueueActionService sqsDeadLetterQueueActionService,
@@ -572,7 +572,7 @@ namespace Gallerel.Agent.Aws.Controllers
 			HybridCache? hybridCache = null) : base(logger)
         {
             _categoryTypes = categoryTypes;
-            _aIDiagnosticsResult = aIDiagnosticsResult;
+            _aiDiagnosticsResult = aiDiagnosticsResult;
             // Value is read once here. Controllers are created per request, so the settings stay
             // fixed for this request, and later changes take effect from the next request.
             _aiDiagnosticsSettingsModel = aiDiagnosticsSettingsModelOptions.Value;

@@ -109,13 +109,13 @@ public class RemoteConfigJsonService : IRemoteConfigJsonService
                                                           testId = "Gallerel.Agent.Aws-tabs-settings"
                                                       };
 
-        // The fields returned by GetGeneralFileds use absolute paths such as
+        // The fields returned by GetGeneralFields use absolute paths such as
         // Settings.Monitoring.IntervalInSeconds, Environment and AllowedHosts. This tab is outside
         // every repeat, so there is no current item to resolve against.
-        containersSchema.AddSchemaInContainer("tabBasic", "<i class=\"far fa-cog\"></i> Basic", GetGeneralFileds());
+        containersSchema.AddSchemaInContainer("tabBasic", "<i class=\"far fa-cog\"></i> Basic", GetGeneralFields());
         // The Secret Management content is itself two selects followed by a further tab strip,
         // giving three levels of tabs under Settings.
-        containersSchema.AddSchemaInContainer("tabSecretManagement", "<i class=\"far fa-shield-alt\"></i> Secret Management", GetSectetManagementFields());
+        containersSchema.AddSchemaInContainer("tabSecretManagement", "<i class=\"far fa-shield-alt\"></i> Secret Management", GetSecretManagementFields());
 
         // AddSchemaInContainer on the Settings tab takes a list of schemas, so the container is
         // wrapped in a one-element list.
@@ -128,7 +128,7 @@ public class RemoteConfigJsonService : IRemoteConfigJsonService
     /// <summary>
     /// Builds the Secret Management tab schema.
     /// </summary>
-    public List<ISchema> GetSectetManagementFields()
+    public List<ISchema> GetSecretManagementFields()
     {
         // Bound to SecretManagement.DefaultAlgorithmId. The expression "key as value for
         // (key,value) in ..." stores each dictionary key and shows its dictionary value.
@@ -410,7 +410,7 @@ public class RemoteConfigJsonService : IRemoteConfigJsonService
     /// into the minimum-level override entry of the Serilog section. All paths are absolute because
     /// these fields sit outside any repeat.
     /// </summary>
-    private static List<ISchema> GetGeneralFileds() => [
+    private static List<ISchema> GetGeneralFields() => [
         new SchemaInputAttrMsgs("Settings.Monitoring.IntervalInSeconds", // Property of type string
                                 FieldType.Number,
                                 "Global polling interval",

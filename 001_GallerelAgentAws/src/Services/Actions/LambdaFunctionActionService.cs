@@ -198,7 +198,7 @@ public class LambdaFunctionActionService(
             // An error raised inside the function does not throw here; Lambda reports it through
             // FunctionError, so success is decided only from that field.
             var succeeded = string.IsNullOrEmpty(response.FunctionError);
-            var response_Body = response.Payload is null ? string.Empty : Encoding.UTF8.GetString(response.Payload.ToArray());
+            var responseBody = response.Payload is null ? string.Empty : Encoding.UTF8.GetString(response.Payload.ToArray());
 
             // Both successful and failed runs are recorded, with every long text cut by Shorten. A
             // call that throws never reaches this line and so is not remembered.

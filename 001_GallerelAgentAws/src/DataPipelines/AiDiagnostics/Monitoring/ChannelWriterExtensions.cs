@@ -20,50 +20,50 @@ public static class ChannelWriterExtensions
     /// Writes the monitor data to the channel asynchronous.
     /// </summary>
     /// <param name="writer"></param>
-    /// <param name="_aIDiagnosticsResult"></param>
-    /// <param name="internalInseconds"></param>
+    /// <param name="aiDiagnosticsResult"></param>
+    /// <param name="intervalInSeconds"></param>
     /// <param name="message"></param>
     /// <param name="statusCode"></param>
     /// <param name="startTime"></param>
     /// <returns></returns>
-    public static async Task WriteDataToTheChannelAsync(this ChannelWriter<MonitorUnionType> writer, AIDiagnosticsResult _aIDiagnosticsResult, int internalInseconds, string message, ResourceStatusCodeDto statusCode, DateTime startTime)
+    public static async Task WriteDataToTheChannelAsync(this ChannelWriter<MonitorUnionType> writer, AIDiagnosticsResult aiDiagnosticsResult, int intervalInSeconds, string message, ResourceStatusCodeDto statusCode, DateTime startTime)
     {
         // Read once, so that every timestamp set by this call holds the same instant.
         DateTime currentTimestamp = DateTime.UtcNow;
 
-        if (_aIDiagnosticsResult.StatusCode == ResourceStatusCodeDto.Error
-        || _aIDiagnosticsResult.StatusCode == ResourceStatusCodeDto.Warning)
+        if (aiDiagnosticsResult.StatusCode == ResourceStatusCodeDto.Error
+        || aiDiagnosticsResult.StatusCode == ResourceStatusCodeDto.Warning)
         {
 
             // A standing Error or Warning is kept when the new scan is Ok and nobody has cleared
             // it. For example, stored Error plus new Ok leaves StatusCode at Error and sets
             // LastScanResult to "No new errors detected".
-            if (!_aIDiagnosticsResult.IsManuallyCleared && statusCode == ResourceStatusCodeDto.Ok)
+            if (!aiDiagnosticsResult.IsManuallyCleared && statusCode == ResourceStatusCodeDto.Ok)
             {
-                _aIDiagnosticsResult.LastScanTimestamp = currentTimestamp;
-                _aIDiagnosticsResult.LastScanResult = "No new errors detected";
+                aiDiagnosticsResult.LastScanTimestamp = currentTimestamp;
+                aiDiagnosticsResult.LastScanResult = "No new errors detected";
             }
             else
             {
                 // This branch runs when the problem was manually cleared or the new scan is not
                 // Ok. The new status replaces the old one, and the flag is reset, so the next Ok
                 // scan cannot silently clear a fresh error.
-                _aIDiagnosticsResult.StatusCode = statusCode;
-                _aIDiagnosticsResult.Analysis = message;
-                _aIDiagnosticsResult.Timestamp = currentTimestamp;
-                _aIDiagnosticsResult.LastScanTimestamp = currentTimestamp;
-                _aIDiagnosticsResult.LastScanResult = message;
-                _aIDiagnosticsResult.IsManuallyCleared = false;
+                aiDiagnosticsResult.StatusCode = statusCode;
+                aiDiagnosticsResult.Analysis = message;
+                aiDiagnosticsResult.Timestamp = currentTimestamp;
+                aiDiagnosticsResult.LastScanTimestamp = currentTimestamp;
+                aiDiagnosticsResult.LastScanResult = message;
+                aiDiagnosticsResult.IsManuallyCleared = false;
             }
         }
         else
         {
-            _aIDiagnosticsResult.StatusCode = statusCode;
-            _aIDiagnosticsResult.Analysis = message;
-            _aIDiagnosticsResult.Timestamp = currentTimestamp;
-            _aIDiagnosticsResult.LastScanTimestamp = currentTimestamp;
-            _aIDiagnosticsResult.LastScanResult = message;
-            _aIDiagnosticsResult.IsManuallyCleared = false;
+            aiDiagnosticsResult.StatusCode = statusCode;
+            aiDiagnosticsResult.Analysis = message;
+            aiDiagnosticsResult.Timestamp = currentTimestamp;
+            aiDiagnosticsResult.LastScanTimestamp = currentTimestamp;
+            aiDiagnosticsResult.LastScanResult = message;
+            aiDiagnosticsResult.IsManuallyCleared = false;
         }
 
         MonitorUnionType unionType = new()
@@ -71,10 +71,10 @@ public static class ChannelWriterExtensions
             Type = SourceType.AIDiagnostics,
             AIDiagnosticsType = new()
             {
-                StatusCode = _aIDiagnosticsResult.StatusCode,
-                IntervalInSeconds = internalInseconds
+                StatusCode = aiDiagnosticsResult.StatusCode,
+                IntervalInSeconds = intervalInSeconds
             },
-            ResourceUpdateInterval = TimeSpan.FromSeconds(internalInseconds)
+            ResourceUpdateInterval = TimeSpan.FromSeconds(intervalInSeconds)
         };
 
         // WriteAsync waits while a bounded channel has no room, so a slow reader slows the scan
