@@ -710,7 +710,7 @@ public class RemoteConfigJsonService : IRemoteConfigJsonService
                                                          new AttributeRequiredMaxMin
                                                          {
                                                              Required = true,
-                                                             Max = 1440,
+                                                             Max = ConfigurationValidator.MaxEvaluationPeriodMinutes,
                                                              Min = 1
                                                          }, new MessageRequired
                                                             {

@@ -70,7 +70,7 @@ public sealed record SqsQueueSendSettings(
         // without an upper bound.
         var maximumMessageSize = int.TryParse(attributes.GetValueOrDefault(QueueAttributeName.MaximumMessageSize), out var max) && max > 0
             ? max
-            : 262144;
+            : SqsActionServiceBase.DefaultMaxMessageSizeBytes;
 
         return new SqsQueueSendSettings(fifo, contentBased, maximumMessageSize);
     }

@@ -85,7 +85,7 @@ public class CloudWatchAlarmActionService(
 
         // Stays null unless the live read finds the alarm; the operation checks below treat null
         // as unknown.
-        var actionsEnabled = (bool?)null;
+        bool? actionsEnabled = null;
 
         await ReadLiveDataAsync(viewModel, async () =>
         {

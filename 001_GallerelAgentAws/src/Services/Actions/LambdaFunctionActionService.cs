@@ -131,9 +131,7 @@ public class LambdaFunctionActionService(
         var viewModel = CreateViewModel<LambdaTriggerViewModel>("Trigger", resourceName, context);
         viewModel.LinkToAwsConsole = ConsoleLinks.GetLambdaFunctionUrl(context.Region, resourceName);
         viewModel.MaxPayloadBytes = MaxPayloadBytes;
-        // This number is a literal passed only to the view; it is not read from the invocation log
-        // here.
-        viewModel.MaxRememberedInvocations = 25;
+        viewModel.MaxRememberedInvocations = LambdaInvocationLog.MaxPerFunction;
         viewModel.Invocations = GetInvocationRows(context, resourceName);
 
         await ReadLiveDataAsync(viewModel, () => ReadFunctionAsync(viewModel, context, resourceName, cancellationToken));
@@ -209,7 +207,7 @@ public class LambdaFunctionActionService(
                 stopwatch.ElapsedMilliseconds,
                 response.ResponseMetadata?.RequestId ?? string.Empty,
                 Shorten(eventJson),
-                Shorten(response_Body),
+                Shorten(responseBody),
                 Shorten(DecodeLogTail(response.LogResult))));
 
             Logger.LogInformation("Triggered Lambda function '{Function}'; succeeded: {Succeeded}", resourceName, succeeded);

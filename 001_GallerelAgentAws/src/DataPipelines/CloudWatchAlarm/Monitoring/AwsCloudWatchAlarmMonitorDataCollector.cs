@@ -89,15 +89,14 @@ public class AwsCloudWatchAlarmMonitorDataCollector : AwsMonitorDataCollectorBas
                     NextToken = nextToken
                 }, stoppingToken);
 
-            // Null collections count as empty, and the bool? cast gives both projections the same
-            // tuple type so they can be concatenated; metric alarms come before composite ones
-            // within a page.
+            // Null collections count as empty, and both projections give the same tuple type so
+            // they can be concatenated; metric alarms come before composite ones within a page.
             var alarms = (response.MetricAlarms ?? [])
                 .Select(a => (Name: a.AlarmName, State: a.StateValue?.Value, Reason: a.StateReason,
-                    ActionsEnabled: (bool?)a.ActionsEnabled))
+                    a.ActionsEnabled))
                 .Concat((response.CompositeAlarms ?? [])
                     .Select(a => (Name: a.AlarmName, State: a.StateValue?.Value, Reason: a.StateReason,
-                        ActionsEnabled: (bool?)a.ActionsEnabled)));
+                        a.ActionsEnabled)));
 
             foreach (var (name, state, reason, actionsEnabled) in alarms)
             {
