@@ -75,9 +75,7 @@ public static class UpdateSettingsSchema
         var settingsJson = await settingsService.ReadPersistedAsync() ?? throw new InvalidOperationException("No persisted settings document was found.");
 
         // A document that deserializes to null, such as the JSON literal null, also throws.
-        var settingsRoot = JsonSerializer.Deserialize<SettingsRoot>(settingsJson, SettingsJsonSerializerOptions.JsonSerializerOptions) ?? throw new InvalidOperationException("Deserialization of the persisted settings document returned null.");
-
-        return settingsRoot;
+        return JsonSerializer.Deserialize<SettingsRoot>(settingsJson, SettingsJsonSerializerOptions.JsonSerializerOptions) ?? throw new InvalidOperationException("Deserialization of the persisted settings document returned null.");
     }
 
     private static async Task SaveAndReloadAsync(SettingsRoot settingsRoot, WebApplication app)

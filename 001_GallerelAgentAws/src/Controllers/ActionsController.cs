@@ -266,7 +266,7 @@ namespace Gallerel.Agent.Aws.Controllers
         {
             // Return information about the resource as an collection
             // https://stateless.co/hal_specification.html
-            var apiCollectionDto = new ApiCollectionDto()
+            return new ApiCollectionDto()
             {
                 Collection = new CollectionDto()
                 {
@@ -279,7 +279,6 @@ namespace Gallerel.Agent.Aws.Controllers
                     Template = GetTemplates([.. templates], false)
                 }
             };
-            return apiCollectionDto;
         }
 
         /// <summary>
@@ -298,7 +297,7 @@ namespace Gallerel.Agent.Aws.Controllers
         private ActionResult<ApiCollectionDto> BadRequestWithError(string title, string message)
         {
             // Return collection with error
-            var apiCollectionDto = new ApiCollectionDto()
+            return BadRequest(new ApiCollectionDto()
             {
                 Collection = new CollectionDto()
                 {
@@ -311,8 +310,7 @@ namespace Gallerel.Agent.Aws.Controllers
                     Href = new Uri(HttpContext.Request.GetDisplayUrl()),
                     Template = GetTemplates(["ExecuteAction"], false)
                 }
-            };
-            return BadRequest(apiCollectionDto);
+            });
         }
 
         /// <summary>
@@ -360,7 +358,7 @@ namespace Gallerel.Agent.Aws.Controllers
             }
 
             // Split by common section headers
-            var sections = analysis.Split(['\n'], StringSplitOptions.RemoveEmptyEntries);
+            var lines = analysis.Split(['\n'], StringSplitOptions.RemoveEmptyEntries);
 
             var whatWentWrong = string.Empty;
             var whyItMatters = string.Empty;
@@ -376,7 +374,7 @@ namespace Gallerel.Agent.Aws.Controllers
             // Example: "Problem: queue backlog\nmessages aged 2h\nImpact: delays\nNext steps:
             // scale consumers" gives what = "queue backlog" and "messages aged 2h" on two lines,
             // why = "delays", next = "scale consumers".
-            foreach (var line in sections)
+            foreach (var line in lines)
             {
                 // Trimming also strips a trailing '\r', so CRLF text splits the same way as LF
                 // text.

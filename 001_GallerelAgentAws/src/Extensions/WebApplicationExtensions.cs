@@ -121,13 +121,13 @@ public static class WebApplicationExtensions
 
     /// <summary>
     /// Produces the title, a colon and a space, then spaceLength minus the title's length spaces,
-    /// then the value between two copies of fnuttValue. For example, "Folder" with 20 and "'" gives
+    /// then the value between two copies of quote. For example, "Folder" with 20 and "'" gives
     /// "Folder: " plus 14 spaces plus 'x'. A title longer than spaceLength makes the count
     /// negative, and the string constructor throws.
     /// </summary>
-    private static string PadString(string title, string value, int spaceLength, string fnuttValue = "")
+    private static string PadString(string title, string value, int spaceLength, string quote = "")
     {
-        return string.Format("{0}: {1}{2}{3}{2}", title, new string(' ', spaceLength - title.Length), fnuttValue, value);
+        return string.Format("{0}: {1}{2}{3}{2}", title, new string(' ', spaceLength - title.Length), quote, value);
     }
 
     /// <summary>

@@ -179,7 +179,7 @@ public class AwsLambdaMonitorDataCollector(
         // With a delete key, the single item is a stub carrying only the name, account and region.
         // Without one, the list is empty and the message carries only the completion flag and the
         // update interval.
-        var message = new MonitorUnionType
+        return new MonitorUnionType
         {
             Type = SourceType.MonitoringLambdaFunction,
             ResourceUpdateInterval = ResourceUpdateInterval,
@@ -192,7 +192,5 @@ public class AwsLambdaMonitorDataCollector(
                     : [new LambdaFunctionData { Name = deleteKey.Name, AccountDisplayName = deleteKey.AccountDisplayName, Region = deleteKey.Region }]
             }
         };
-
-        return message;
     }
 }

@@ -158,7 +158,7 @@ public class AwsSnsMonitorDataCollector(
         // With a delete key, the message carries a stub holding only the key fields, with Delete
         // set. Without one, the item list is empty and the message carries only the completion
         // flag and the update interval.
-        var message = new MonitorUnionType
+        return new MonitorUnionType
         {
             Type = SourceType.MonitoringSnsTopic,
             ResourceUpdateInterval = ResourceUpdateInterval,
@@ -171,7 +171,5 @@ public class AwsSnsMonitorDataCollector(
                     : [new SnsTopicData { Name = deleteKey.Name, AccountDisplayName = deleteKey.AccountDisplayName, Region = deleteKey.Region }]
             }
         };
-
-        return message;
     }
 }
