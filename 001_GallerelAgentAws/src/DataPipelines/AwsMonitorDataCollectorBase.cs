@@ -130,7 +130,6 @@ public abstract class AwsMonitorDataCollectorBase : IDataCollector<MonitorUnionT
 
         try
         {
-            bool success;
             try
             {
                 // The Enabled flag filters accounts here, and CollectAccountAsync filters again
@@ -140,7 +139,7 @@ public abstract class AwsMonitorDataCollectorBase : IDataCollector<MonitorUnionT
                     await CollectAccountAsync(account, writer, cycle, stoppingToken);
                 }
 
-                success = true;
+                return true;
             }
             catch (OperationCanceledException) when (stoppingToken.IsCancellationRequested)
             {
@@ -151,10 +150,8 @@ public abstract class AwsMonitorDataCollectorBase : IDataCollector<MonitorUnionT
             catch (Exception ex)
             {
                 Logger.LogError(ex, "An error occurred while collecting AWS {Family} data.", FamilyName);
-                success = false;
+                return false;
             }
-
-            return success;
         }
         finally
         {

@@ -34,7 +34,7 @@ public static class OutboundProxy
 		/// The default proxy the process had before the wrapper was installed; the members below
 		/// allow for it being null.
 		/// </summary>
-		private readonly IWebProxy fallback;
+		private readonly IWebProxy? _fallback;
 
 		/// <summary>
 		/// The proxy the current settings ask for, or null when that is none.
@@ -47,32 +47,32 @@ public static class OutboundProxy
 		/// <param name="fallback">The proxy registered while the process started.</param>
 		public CurrentSettingProxy(IWebProxy? fallback)
 		{
-			this.fallback = fallback!;
+			_fallback = fallback;
 		}
 
 		public Uri? GetProxy(Uri destination)
 		{
 			// Read once into a local, so the null check and the call use the same proxy even if
 			// Configured changes in between.
-			var current = Configured ?? fallback;
+			var current = Configured ?? _fallback;
 			return current?.GetProxy(destination);
 		}
 
 		public bool IsBypassed(Uri host)
 		{
-			var current = Configured ?? fallback;
+			var current = Configured ?? _fallback;
 			// With no proxy at all, every host counts as bypassed, which means a direct call.
 			return current == null || current.IsBypassed(host);
 		}
 
 		public ICredentials? Credentials
 		{
-			get => (Configured ?? fallback)?.Credentials;
+			get => (Configured ?? _fallback)?.Credentials;
 			// Writes go to the active proxy, which may be a cached WebProxy from Create, so the
 			// credentials stay on it for later uses of that address.
 			set
 			{
-				var current = Configured ?? fallback;
+				var current = Configured ?? _fallback;
 
 				if (current != null)
 					current.Credentials = value;

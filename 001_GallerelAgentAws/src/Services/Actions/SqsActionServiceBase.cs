@@ -398,7 +398,7 @@ public abstract class SqsActionServiceBase : AwsActionServiceBase
         viewModel.Arn = attributes.GetValueOrDefault("QueueArn") ?? string.Empty;
         // The type is decided from the name, by the same rule as IsFifoName, not from an
         // attribute.
-        viewModel.AddProperty("Type", queueName.EndsWith(".fifo", StringComparison.OrdinalIgnoreCase) ? "FIFO" : "Standard");
+        viewModel.AddProperty("Type", IsFifoName(queueName) ? "FIFO" : "Standard");
         viewModel.AddProperty("Messages in flight", attributes.GetValueOrDefault("ApproximateNumberOfMessagesNotVisible"));
         viewModel.AddProperty("Messages delayed", attributes.GetValueOrDefault("ApproximateNumberOfMessagesDelayed"));
         viewModel.AddProperty("Visibility timeout (seconds)", attributes.GetValueOrDefault("VisibilityTimeout"));
