@@ -324,7 +324,7 @@ public class SnsTopicActionService : AwsActionServiceBase, ISnsTopicActionServic
         viewModel.MaxMessageSizeBytes = MaxMessageSizeBytes;
         // The limit of 10 attributes is only passed to the page here; BuildPublishRequest does not
         // count attributes itself.
-        viewModel.MaxMessageAttributes = 10;
+        viewModel.MaxMessageAttributes = MessageAttributeParser.MaxMessageAttributes;
         viewModel.MaxSubjectLength = MaxSubjectLength;
 
         // The type is known from the topic name even when AWS can not be reached.
