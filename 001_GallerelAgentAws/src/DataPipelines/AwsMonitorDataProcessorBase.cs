@@ -89,7 +89,7 @@ public abstract class AwsMonitorDataProcessorBase<TData> : IMonitorProcessor<Mon
 			}
 			else
 			{
-				Logger.LogWarning("Received {SourceType} message without a payload", this.HandledType);
+				Logger.LogWarning("Received {SourceType} message without a payload", HandledType);
 			}
 		}
 		catch (Exception ex)

@@ -267,7 +267,7 @@ public class SqsDeadLetterQueueActionService(
 
         // The time is formatted from SentTimestamp, which is in epoch milliseconds. A missing or
         // unparsable value leaves the cell empty.
-        var received = long.TryParse(attributes.GetValueOrDefault("SentTimestamp"), out var sentMs)
+        var sent = long.TryParse(attributes.GetValueOrDefault("SentTimestamp"), out var sentMs)
             ? AgentHelper.FormatUtc(DateTimeOffset.FromUnixTimeMilliseconds(sentMs).UtcDateTime)
             : string.Empty;
 
@@ -277,7 +277,7 @@ public class SqsDeadLetterQueueActionService(
         // cut, so a 2500-character body shows its first 2000 followed by " …".
         return new SqsMessageRow(
             message.MessageId,
-            received,
+            sent,
             attributes.GetValueOrDefault("ApproximateReceiveCount") ?? "-",
             body.Length > MaxBodyLength ? $"{body[..MaxBodyLength]} …" : body);
     }

@@ -6,6 +6,7 @@
  */
 using Gallerel.Agent.Aws.DataPipelines.Account.Monitoring.Models;
 using Gallerel.Libraries.Agent.Models;
+using Gallerel.Agent.Aws.Models;
 
 namespace Gallerel.Agent.Aws.DataPipelines.Account.Monitoring.Processors;
 
@@ -19,7 +20,7 @@ public class AccountMonitorDataProcessor(
 {
     public override SourceType HandledType => SourceType.MonitoringAccount;
 
-    protected override int CategoryId => 1;
+    protected override int CategoryId => ResourceCategoryIds.ACCOUNT;
 
     protected override string CategoryName => "AWS Account";
 

@@ -9,6 +9,7 @@ using Gallerel.Agent.Aws.Services;
 using Gallerel.Libraries.Agent.Abstractions;
 using Gallerel.Libraries.Agent.Dtos.Monitoring;
 using Gallerel.Libraries.Agent.Models;
+using Gallerel.Agent.Aws.Models;
 
 namespace Gallerel.Agent.Aws.DataPipelines.CloudWatchAlarm.Monitoring.Processors;
 
@@ -26,7 +27,7 @@ public class CloudWatchAlarmMonitorDataProcessor : AwsMonitorDataProcessorBase<C
     public override SourceType HandledType => SourceType.MonitoringCloudWatchAlarm;
 
     /// <inheritdoc />
-    protected override int CategoryId => 8;
+    protected override int CategoryId => ResourceCategoryIds.CLOUDWATCHALARM;
 
     /// <inheritdoc />
     protected override string CategoryName => "CloudWatch Alarm";

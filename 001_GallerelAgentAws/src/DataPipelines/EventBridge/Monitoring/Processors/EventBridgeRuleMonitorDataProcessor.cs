@@ -8,13 +8,14 @@ using Microsoft.Extensions.Logging;
 
 using Gallerel.Agent.Aws.DataPipelines.EventBridge.Monitoring.Models;
 using Gallerel.Libraries.Agent.Models;
+using Gallerel.Agent.Aws.Models;
 
 namespace Gallerel.Agent.Aws.DataPipelines.EventBridge.Monitoring.Processors;
 
 public class EventBridgeRuleMonitorDataProcessor(ILogger<EventBridgeRuleMonitorDataProcessor> logger) : AwsMonitorDataProcessorBase<EventBridgeRuleData>(logger)
 {
 	public override SourceType HandledType => SourceType.MonitoringEventBridgeRule;
-	protected override int CategoryId => 5;
+	protected override int CategoryId => ResourceCategoryIds.EVENTBRIDGERULE;
 	protected override string CategoryName => "EventBridge Rule";
 
 	protected override AwsMonitoringUnionTypeBase<EventBridgeRuleData> GetPayload(MonitorUnionType message) => message.EventBridgeMonitoringType;

@@ -11,13 +11,14 @@ using Microsoft.Extensions.Logging;
 
 using Gallerel.Agent.Aws.DataPipelines.Lambda.Monitoring.Models;
 using Gallerel.Libraries.Agent.Models;
+using Gallerel.Agent.Aws.Models;
 
 namespace Gallerel.Agent.Aws.DataPipelines.Lambda.Monitoring.Processors;
 
 public class LambdaFunctionMonitorDataProcessor(ILogger<LambdaFunctionMonitorDataProcessor> logger) : AwsMonitorDataProcessorBase<LambdaFunctionData>(logger)
 {
 	public override SourceType HandledType => SourceType.MonitoringLambdaFunction;
-	protected override int CategoryId => 6;
+	protected override int CategoryId => ResourceCategoryIds.LAMBDAFUNCTION;
 	protected override string CategoryName => "Lambda Function";
 
 	protected override AwsMonitoringUnionTypeBase<LambdaFunctionData> GetPayload(MonitorUnionType message) => message.LambdaMonitoringType;

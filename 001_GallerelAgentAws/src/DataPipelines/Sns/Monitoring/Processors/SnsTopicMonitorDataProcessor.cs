@@ -4,6 +4,7 @@
  */
 using Gallerel.Agent.Aws.DataPipelines.Sns.Monitoring.Models;
 using Gallerel.Libraries.Agent.Models;
+using Gallerel.Agent.Aws.Models;
 
 namespace Gallerel.Agent.Aws.DataPipelines.Sns.Monitoring.Processors;
 
@@ -11,7 +12,7 @@ public class SnsTopicMonitorDataProcessor(ILogger<SnsTopicMonitorDataProcessor> 
     : AwsMonitorDataProcessorBase<SnsTopicData>(logger)
 {
     public override SourceType HandledType => SourceType.MonitoringSnsTopic;
-    protected override int CategoryId => 4;
+    protected override int CategoryId => ResourceCategoryIds.SNSTOPIC;
     protected override string CategoryName => "SNS Topic";
 
     protected override AwsMonitoringUnionTypeBase<SnsTopicData>? GetPayload(MonitorUnionType message)

@@ -5,6 +5,7 @@
 using Microsoft.Extensions.Logging;
 using Gallerel.Libraries.Agent.Models;
 using Gallerel.Agent.Aws.DataPipelines.Sqs.Monitoring.Models;
+using Gallerel.Agent.Aws.Models;
 
 namespace Gallerel.Agent.Aws.DataPipelines.Sqs.Monitoring.Processors;
 
@@ -20,7 +21,7 @@ public class SqsDeadLetterQueueMonitorDataProcessor : AwsMonitorDataProcessorBas
 
 	public override SourceType HandledType { get { return SourceType.MonitoringSqsDeadLetterQueue; } }
 
-	protected override int CategoryId { get { return 3; } }
+	protected override int CategoryId => ResourceCategoryIds.SQSDEADLETTERQUEUE;
 
 	protected override string CategoryName { get { return "SQS Dead-Letter Queue"; } }
 

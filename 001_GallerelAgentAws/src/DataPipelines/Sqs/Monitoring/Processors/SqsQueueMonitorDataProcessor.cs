@@ -7,6 +7,7 @@ using System.Globalization;
 using Microsoft.Extensions.Logging;
 using Gallerel.Libraries.Agent.Models;
 using Gallerel.Agent.Aws.DataPipelines.Sqs.Monitoring.Models;
+using Gallerel.Agent.Aws.Models;
 
 namespace Gallerel.Agent.Aws.DataPipelines.Sqs.Monitoring.Processors;
 
@@ -22,7 +23,7 @@ public class SqsQueueMonitorDataProcessor : AwsMonitorDataProcessorBase<SqsQueue
 
 	public override SourceType HandledType { get { return SourceType.MonitoringSqsQueue; } }
 
-	protected override int CategoryId { get { return 2; } }
+	protected override int CategoryId => ResourceCategoryIds.SQSQUEUE;
 
 	protected override string CategoryName { get { return "SQS Queue"; } }
 
